@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using CYVITIX.Service.Base.Models.Requests;
 
 namespace CYVITIX.Twilio.Contract.Models;
 

@@ -1,0 +1,16 @@
+using System.Runtime.Serialization;
+using System.Text.Json.Serialization;
+using CYVITIX.Service.Base.Models;
+using CYVITIX.Service.Base.Models.Responses;
+
+namespace CYVITIX.Twilio.Contract.Models;
+
+[DataContract]
+public class TwilioNumberResponse : GrpcResponse
+{
+    [JsonIgnore]
+    [DataMember(Order = 1)]
+    public override GrpcError? Error { get; set; }
+    [DataMember(Order = 2)]
+    public TwilioNumberDto? Number { get; set; }
+}
