@@ -19,6 +19,8 @@ public class Program
         app.MapGrpcService<TwilioStandInService>();
         app.MapGrpcService<CallCentreStandInService>();
         app.MapGrpcService<ProvisioningStandInService>();
+        app.MapGrpcService<CallFlowAdminStandInService>();
+        app.MapGrpcService<CallFlowStandInService>();
         app.Run();
     }
 }

@@ -18,6 +18,8 @@ public class StandInSettings
     public List<TwilioNumberDto> PrimaryNumbers { get; set; } = [];
     /// <summary>The users and teams a call can be forwarded to.</summary>
     public List<DirectoryEntry> Directory { get; set; } = [];
+    /// <summary>The media policies that GetMediaPoliciesAsync lists.</summary>
+    public List<CallFlowMediaPolicyDto> MediaPolicies { get; set; } = [];
 }
 
 public class DirectoryEntry
