@@ -22,9 +22,10 @@ public class TwilioStandInService(Store store, IOptions<TwilioConfiguration> con
         if (!_configuration.AccessTokensEnabledFor(tenantCode))
             return Task.FromResult(new TwilioTokenResponse { Error = Store.Error(403, $"Access tokens are not enabled for tenant '{tenantCode}'.") });
 
+        // A provisioned tenant whose API key secret is known signs with its own account and key.
         TenantAccount? account;
         lock (store)
-            store.Tenants.TryGetValue(tenantCode, out account);
+            account = store.Tenants.GetValueOrDefault(tenantCode) is { ApiKeySecret.Length: > 0 } provisioned ? provisioned : null;
 
         var grant = new VoiceGrant { OutgoingApplicationSid = account?.AppSid, IncomingAllow = true };
         var token = new Token(
