@@ -1,7 +1,6 @@
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
-using CYVITIX.Twilio.Contract.Tests;
 
 namespace CYVITIX.Twilio.Contract.Tests;
 
