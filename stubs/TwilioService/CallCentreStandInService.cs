@@ -106,7 +106,7 @@ public class CallCentreStandInService(Store store, IOptions<StandInSettings> set
         {
             var call = store.FindCall(Store.Tenant(context), callRecordId);
             if (call?.Forward is not { Status: "pending" })
-                return Task.FromResult(new CallCentrePayloadResponse { Error = call == null ? UnknownCall(callRecordId) : Store.Error(409, "The call has no forward in progress.") });
+                return Task.FromResult(new CallCentrePayloadResponse { Error = call == null ? Store.UnknownCall(callRecordId) : Store.Error(409, "The call has no forward in progress.") });
             change(call);
             call.Forward.Status = status;
             return Payload(call);
@@ -119,7 +119,7 @@ public class CallCentreStandInService(Store store, IOptions<StandInSettings> set
         {
             var call = store.FindCall(Store.Tenant(context), callRecordId);
             if (call == null)
-                return Task.FromResult(new CallCentrePayloadResponse { Error = UnknownCall(callRecordId) });
+                return Task.FromResult(new CallCentrePayloadResponse { Error = Store.UnknownCall(callRecordId) });
             change(call);
             return Payload(call);
         }
@@ -132,16 +132,13 @@ public class CallCentreStandInService(Store store, IOptions<StandInSettings> set
         {
             var call = store.FindCall(Store.Tenant(context), callRecordId);
             if (call == null)
-                return Task.FromResult(new CallCentreBoolResponse { Error = UnknownCall(callRecordId) });
+                return Task.FromResult(new CallCentreBoolResponse { Error = Store.UnknownCall(callRecordId) });
             if (!allowed(call))
                 return Task.FromResult(new CallCentreBoolResponse { Value = false });
             call.Status = status;
             return Task.FromResult(new CallCentreBoolResponse { Value = true });
         }
     }
-
-    private static CYVITIX.Service.Base.Models.GrpcError UnknownCall(string? callRecordId)
-        => Store.Error(404, $"Unknown call record '{callRecordId}'.");
 
     private static Task<CallCentrePayloadResponse> Payload(CallRecord call)
         => Task.FromResult(new CallCentrePayloadResponse { PayloadJson = Store.Json(call) });

@@ -97,5 +97,7 @@ public partial class Store
 
     public static GrpcError Error(int status, string message) => new() { Status = status, Message = message };
 
+    public static GrpcError UnknownCall(string? callRecordId) => Error(404, $"Unknown call record '{callRecordId}'.");
+
     public static string Json(object value) => JsonSerializer.Serialize(value, JsonSerializerOptions.Web);
 }

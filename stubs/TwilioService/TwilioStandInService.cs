@@ -58,12 +58,7 @@ public class TwilioStandInService(Store store, IOptions<TwilioConfiguration> con
             store.Calls[call.CallRecordId] = call;
 
         var progress = CallbackUri(_configuration.CallProgressEndpoint, call);
-        var dial = new Dial(callerId: request.From);
-        if (request.To.StartsWith("client:", StringComparison.OrdinalIgnoreCase))
-            dial.Client(request.To["client:".Length..], statusCallback: progress);
-        else
-            dial.Number(new Twilio.Types.PhoneNumber(request.To), statusCallback: progress);
-        return Twiml(new VoiceResponse().Append(dial));
+        return Twiml(new VoiceResponse().Append(Dial(new Dial(callerId: request.From), request.To, progress)));
     }
 
     public Task<CallStatusCallbackResponse> ProcessCallStatusAsync(CallStatusCallbackRequest request, CallContext context = default)
@@ -72,7 +67,7 @@ public class TwilioStandInService(Store store, IOptions<TwilioConfiguration> con
         {
             var call = store.FindCall(request.TenantCode, request.CallRecordId);
             if (call == null)
-                return Task.FromResult(new CallStatusCallbackResponse { Error = UnknownCall(request.CallRecordId) });
+                return Task.FromResult(new CallStatusCallbackResponse { Error = Store.UnknownCall(request.CallRecordId) });
             call.Status = request.CallStatus ?? call.Status;
             call.CallDuration = request.CallDuration;
             if (!string.IsNullOrEmpty(request.CallSid))
@@ -88,7 +83,7 @@ public class TwilioStandInService(Store store, IOptions<TwilioConfiguration> con
         {
             var call = store.FindCall(request.TenantCode, request.CallRecordId);
             if (call == null)
-                return Task.FromResult(new CallRecordingStatusResponse { Error = UnknownCall(request.CallRecordId) });
+                return Task.FromResult(new CallRecordingStatusResponse { Error = Store.UnknownCall(request.CallRecordId) });
             call.RecordingSid = request.RecordingSid;
             call.RecordingUrl = request.RecordingUrl;
         }
@@ -101,7 +96,7 @@ public class TwilioStandInService(Store store, IOptions<TwilioConfiguration> con
     {
         var call = SetStatus(request.TenantCode, request.CallRecordId, "on-hold");
         if (call == null)
-            return Task.FromResult(new TwilioTwimlResponse { Error = UnknownCall(request.CallRecordId) });
+            return Task.FromResult(new TwilioTwimlResponse { Error = Store.UnknownCall(request.CallRecordId) });
 
         var response = new VoiceResponse().Enqueue(
             $"hold-{call.CallRecordId}",
@@ -124,7 +119,7 @@ public class TwilioStandInService(Store store, IOptions<TwilioConfiguration> con
         var status = request.QueueResult is "redirected" or "leave" ? "resuming" : "completed";
         var call = SetStatus(request.TenantCode, request.CallRecordId, status);
         if (call == null)
-            return Task.FromResult(new TwilioTwimlResponse { Error = UnknownCall(request.CallRecordId) });
+            return Task.FromResult(new TwilioTwimlResponse { Error = Store.UnknownCall(request.CallRecordId) });
 
         return request.QueueResult switch
         {
@@ -139,14 +134,10 @@ public class TwilioStandInService(Store store, IOptions<TwilioConfiguration> con
     {
         var call = SetStatus(request.TenantCode, request.CallRecordId, "in-progress");
         if (call == null)
-            return Task.FromResult(new TwilioTwimlResponse { Error = UnknownCall(request.CallRecordId) });
+            return Task.FromResult(new TwilioTwimlResponse { Error = Store.UnknownCall(request.CallRecordId) });
 
         var dial = new Dial(action: CallbackUri(request.WebhookBaseUrl + "/hold/resume-result", call), callerId: call.To);
-        if (call.From.StartsWith("client:", StringComparison.OrdinalIgnoreCase))
-            dial.Client(call.From["client:".Length..]);
-        else
-            dial.Number(new Twilio.Types.PhoneNumber(call.From));
-        return Twiml(new VoiceResponse().Append(dial));
+        return Twiml(new VoiceResponse().Append(Dial(dial, call.From, statusCallback: null)));
     }
 
     /// <summary>A completed dial ends the call; otherwise the caller leaves a voicemail.</summary>
@@ -155,7 +146,7 @@ public class TwilioStandInService(Store store, IOptions<TwilioConfiguration> con
         var completed = request.DialCallStatus == "completed";
         var call = SetStatus(request.TenantCode, request.CallRecordId, completed ? "completed" : "voicemail");
         if (call == null)
-            return Task.FromResult(new TwilioTwimlResponse { Error = UnknownCall(request.CallRecordId) });
+            return Task.FromResult(new TwilioTwimlResponse { Error = Store.UnknownCall(request.CallRecordId) });
         if (completed)
             return Twiml(new VoiceResponse().Hangup());
 
@@ -181,7 +172,7 @@ public class TwilioStandInService(Store store, IOptions<TwilioConfiguration> con
         var completed = request.DialCallStatus == "completed";
         var call = SetStatus(request.TenantCode, request.CallRecordId, completed ? "transferred" : "resuming");
         if (call == null)
-            return Task.FromResult(new TwilioTwimlResponse { Error = UnknownCall(request.CallRecordId) });
+            return Task.FromResult(new TwilioTwimlResponse { Error = Store.UnknownCall(request.CallRecordId) });
 
         return completed
             ? Twiml(new VoiceResponse().Hangup())
@@ -199,11 +190,14 @@ public class TwilioStandInService(Store store, IOptions<TwilioConfiguration> con
         }
     }
 
+    /// <summary>Dials a "client:" identity as a softphone client, anything else as a number.</summary>
+    private static Dial Dial(Dial dial, string party, Uri? statusCallback)
+        => party.StartsWith("client:", StringComparison.OrdinalIgnoreCase)
+            ? dial.Client(party["client:".Length..], statusCallback: statusCallback)
+            : dial.Number(new Twilio.Types.PhoneNumber(party), statusCallback: statusCallback);
+
     private static Uri CallbackUri(string endpoint, CallRecord call)
         => new($"{endpoint}?tenantCode={Uri.EscapeDataString(call.TenantCode)}&callRecordId={Uri.EscapeDataString(call.CallRecordId)}");
-
-    private static CYVITIX.Service.Base.Models.GrpcError UnknownCall(string callRecordId)
-        => Store.Error(404, $"Unknown call record '{callRecordId}'.");
 
     private static Task<TwilioTwimlResponse> Twiml(VoiceResponse response)
         => Task.FromResult(new TwilioTwimlResponse { Twiml = response.ToString() });
