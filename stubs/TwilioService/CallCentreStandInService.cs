@@ -85,8 +85,7 @@ public class CallCentreStandInService(Store store, IOptions<StandInSettings> set
         lock (store)
         {
             var calls = store.Calls.Values
-                .Where(c => string.Equals(c.TenantCode, tenantCode, StringComparison.OrdinalIgnoreCase)
-                            && c.AssignedTeamId == request.TeamId && c.Status == "on-hold")
+                .Where(c => Store.SameTenant(c.TenantCode, tenantCode) && c.AssignedTeamId == request.TeamId && c.Status == "on-hold")
                 .ToList();
             return Task.FromResult(new CallCentrePayloadResponse { PayloadJson = Store.Json(calls) });
         }

@@ -85,7 +85,7 @@ public partial class Store
     /// <summary>The tenant's call record, or null for an unknown id or another tenant's call.</summary>
     public CallRecord? FindCall(string? tenantCode, string? callRecordId)
         => callRecordId != null && Calls.TryGetValue(callRecordId, out var call)
-           && string.Equals(call.TenantCode, tenantCode ?? string.Empty, StringComparison.OrdinalIgnoreCase)
+           && SameTenant(call.TenantCode, tenantCode ?? string.Empty)
             ? call
             : null;
 
