@@ -41,8 +41,9 @@ public class TwilioWebhookValidationFilter : IAsyncActionFilter
     }
 
     /// <summary>
-    /// Skips the check when the endpoint carries the skip attribute or any AuthorizeAttribute.
-    /// Adding [Authorize] to a webhook action therefore turns signature validation off for it.
+    /// Skips the check when the endpoint carries the skip attribute or an AuthorizeAttribute that no
+    /// [AllowAnonymous] lifts. Adding [Authorize] to a webhook action therefore turns signature
+    /// validation off for it.
     /// </summary>
     private static bool ShouldSkipValidation(ActionExecutingContext context)
     {
@@ -53,7 +54,7 @@ public class TwilioWebhookValidationFilter : IAsyncActionFilter
         if (hasSkip)
             return true;
 
-        var hasAuthorize = metadata.OfType<AuthorizeAttribute>().Any();
+        var hasAuthorize = metadata.OfType<AuthorizeAttribute>().Any() && !metadata.OfType<IAllowAnonymous>().Any();
         return hasAuthorize;
     }
 }

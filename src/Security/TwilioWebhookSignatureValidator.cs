@@ -91,7 +91,7 @@ public class TwilioWebhookSignatureValidator : ITwilioWebhookSignatureValidator
         var host = request.Host.Host;
         var isLocalHost = host.Equals("localhost", StringComparison.OrdinalIgnoreCase)
             || host.Equals("127.0.0.1", StringComparison.OrdinalIgnoreCase)
-            || host.Equals("::1", StringComparison.OrdinalIgnoreCase);
+            || host.Equals("[::1]", StringComparison.OrdinalIgnoreCase);
 
         var remoteIp = request.HttpContext.Connection.RemoteIpAddress;
         // A null remote address, as under some test hosts, is not treated as local.

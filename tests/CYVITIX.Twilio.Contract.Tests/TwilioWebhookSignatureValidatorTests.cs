@@ -2,8 +2,14 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using CYVITIX.Twilio.Contract.Configuration;
+using CYVITIX.Twilio.Contract.Filters;
 using CYVITIX.Twilio.Contract.Security;
+using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Abstractions;
+using Microsoft.AspNetCore.Mvc.Filters;
+using Microsoft.AspNetCore.Routing;
 using Microsoft.Extensions.Logging.Abstractions;
 using Microsoft.Extensions.Options;
 using Microsoft.Extensions.Primitives;
@@ -89,5 +95,25 @@ public class TwilioWebhookSignatureValidatorTests
         request.Headers["X-Forwarded-Proto"] = "http";
         request.Headers["X-Forwarded-Host"] = "proxy.example.org";
         Assert.Equal("http://proxy.example.org/api/v2.0/Twilio/voice?tenantCode=acme", Validator().BuildValidationUrl(request));
+    }
+
+    [Fact]
+    public async Task Filter_SkipsAuthorizedActions_ButChecksAnonymousOnes()
+    {
+        async Task<(bool Ran, IActionResult? Result)> Run(params object[] metadata)
+        {
+            var descriptor = new ActionDescriptor { EndpointMetadata = metadata };
+            var context = new ActionExecutingContext(new ActionContext(Request().HttpContext, new RouteData(), descriptor),
+                new List<IFilterMetadata>(), new Dictionary<string, object?>(), controller: null!);
+            var ran = false;
+            await new TwilioWebhookValidationFilter(Validator()).OnActionExecutionAsync(context, () => { ran = true; return Task.FromResult<ActionExecutedContext>(null!); });
+            return (ran, context.Result);
+        }
+
+        Assert.True((await Run(new AuthorizeAttribute())).Ran);
+        // [AllowAnonymous] lifts the controller's [Authorize], so the unsigned request is refused.
+        var anonymous = await Run(new AuthorizeAttribute(), new AllowAnonymousAttribute());
+        Assert.False(anonymous.Ran);
+        Assert.IsType<ForbidResult>(anonymous.Result);
     }
 }
