@@ -706,7 +706,7 @@ namespace CYVITIX.Twilio.Contract.Controllers
         {
             var service = await _callFlowServiceDiscovery.GetServiceAsync(cancellationToken).ConfigureAwait(false);
             if (service is null)
-                return FormatResponse((BaseResponse)new ServiceNotAvaliableResponse(nameof(ICallFlowService)), nameof(ForwardRuntimeAsync));
+                return FormatResponse(new ServiceNotAvaliableResponse(nameof(ICallFlowService)), nameof(ForwardRuntimeAsync));
 
             // The call context is built per call from the current request data and carries the
             // cancellation token, so an aborted HTTP request cancels the gRPC call.
@@ -728,7 +728,7 @@ namespace CYVITIX.Twilio.Contract.Controllers
         {
             var service = await _adminServiceDiscovery.GetServiceAsync(cancellationToken).ConfigureAwait(false);
             if (service is null)
-                return FormatResponse((BaseResponse)new ServiceNotAvaliableResponse(nameof(ICallFlowAdminService)), nameof(ForwardAdminAsync));
+                return FormatResponse(new ServiceNotAvaliableResponse(nameof(ICallFlowAdminService)), nameof(ForwardAdminAsync));
 
             var callContext = ConfigureCallContext(_requestData, cancellationToken);
             var result = await action(service, callContext).ConfigureAwait(false);

@@ -282,7 +282,7 @@ public class TwilioController : ApiController
         {
             // Status callbacks expect no TwiML, so an unavailable service is reported as a normal
             // service-unavailable response rather than a hangup document.
-            return FormatResponse((BaseResponse)new ServiceNotAvaliableResponse(nameof(ITwilioService)), nameof(CallProgress));
+            return FormatResponse(new ServiceNotAvaliableResponse(nameof(ITwilioService)), nameof(CallProgress));
         }
 
         var context = ApiController.ConfigureCallContext(_requestData, cancellationToken);
@@ -311,7 +311,7 @@ public class TwilioController : ApiController
         var service = await _twilioServiceDiscovery.GetServiceAsync(cancellationToken).ConfigureAwait(false);
         if (service == null)
         {
-            return FormatResponse((BaseResponse)new ServiceNotAvaliableResponse(nameof(ITwilioService)), nameof(RecordingStatus));
+            return FormatResponse(new ServiceNotAvaliableResponse(nameof(ITwilioService)), nameof(RecordingStatus));
         }
 
         var context = ApiController.ConfigureCallContext(_requestData, cancellationToken);
@@ -327,7 +327,7 @@ public class TwilioController : ApiController
         var service = await _twilioServiceDiscovery.GetServiceAsync(cancellationToken).ConfigureAwait(false);
         if (service == null)
         {
-            return FormatResponse((BaseResponse)new ServiceNotAvaliableResponse(nameof(ITwilioService)), nameof(AlertEvent));
+            return FormatResponse(new ServiceNotAvaliableResponse(nameof(ITwilioService)), nameof(AlertEvent));
         }
 
         var context = ApiController.ConfigureCallContext(_requestData, cancellationToken);

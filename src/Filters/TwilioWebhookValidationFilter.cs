@@ -50,11 +50,9 @@ public class TwilioWebhookValidationFilter : IAsyncActionFilter
         // EndpointMetadata includes attributes from both the controller and the action, so either
         // one can trigger a skip.
         var metadata = context.ActionDescriptor.EndpointMetadata;
-        var hasSkip = metadata.OfType<SkipTwilioWebhookValidationAttribute>().Any();
-        if (hasSkip)
+        if (metadata.OfType<SkipTwilioWebhookValidationAttribute>().Any())
             return true;
 
-        var hasAuthorize = metadata.OfType<AuthorizeAttribute>().Any() && !metadata.OfType<IAllowAnonymous>().Any();
-        return hasAuthorize;
+        return metadata.OfType<AuthorizeAttribute>().Any() && !metadata.OfType<IAllowAnonymous>().Any();
     }
 }
