@@ -3,6 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Asp.Versioning;
 using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using CYVITIX.Service.Base.Controllers;
@@ -40,8 +41,8 @@ namespace CYVITIX.Twilio.Contract.Controllers
         }
 
         [HttpPost("token")]
-        [ProducesResponseType(typeof(ObjectResponse<TwilioTokenResponse>), 200)]
-        [ProducesResponseType(typeof(ServiceNotAvaliableResponse), 503)]
+        [ProducesResponseType(typeof(ObjectResponse<TwilioTokenResponse>), StatusCodes.Status200OK)]
+        [ProducesResponseType(typeof(ServiceNotAvaliableResponse), StatusCodes.Status503ServiceUnavailable)]
         public async Task<IActionResult> Token([FromBody] TwilioTokenRequest request, CancellationToken cancellationToken = default)
         {
             // Token goes to ITwilioService instead of ICallCentreService, so it has its own
@@ -60,38 +61,38 @@ namespace CYVITIX.Twilio.Contract.Controllers
         }
 
         [HttpPost("call")]
-        [ProducesResponseType(typeof(ObjectResponse<object>), 200)]
-        [ProducesResponseType(typeof(ServiceNotAvaliableResponse), 503)]
+        [ProducesResponseType(typeof(ObjectResponse<object>), StatusCodes.Status200OK)]
+        [ProducesResponseType(typeof(ServiceNotAvaliableResponse), StatusCodes.Status503ServiceUnavailable)]
         public Task<IActionResult> InitiateCall([FromBody] CallInitiateRequest request, CancellationToken cancellationToken = default)
             => ForwardAsync((service, context) => service.InitiateCallAsync(request, context), cancellationToken);
 
         [HttpPost("call/assignobject")]
-        [ProducesResponseType(typeof(ObjectResponse<CallCentrePayloadResponse>), 200)]
+        [ProducesResponseType(typeof(ObjectResponse<CallCentrePayloadResponse>), StatusCodes.Status200OK)]
         public Task<IActionResult> AssignRemoteObjectToCall([FromBody] AssignRemoteObjectRequest request, CancellationToken cancellationToken = default)
             => ForwardAsync((service, context) => service.AssignRemoteObjectAsync(request, context), cancellationToken);
 
         [HttpPost("call/hangup")]
-        [ProducesResponseType(typeof(ObjectResponse<CallCentreBoolResponse>), 200)]
+        [ProducesResponseType(typeof(ObjectResponse<CallCentreBoolResponse>), StatusCodes.Status200OK)]
         public Task<IActionResult> HangupCall([FromBody] CallRecordIdRequest request, CancellationToken cancellationToken = default)
             => ForwardAsync((service, context) => service.HangupCallAsync(request, context), cancellationToken);
 
         [HttpPost("call/hold")]
-        [ProducesResponseType(typeof(ObjectResponse<CallCentreBoolResponse>), 200)]
+        [ProducesResponseType(typeof(ObjectResponse<CallCentreBoolResponse>), StatusCodes.Status200OK)]
         public Task<IActionResult> HoldCall([FromBody] CallRecordIdRequest request, CancellationToken cancellationToken = default)
             => ForwardAsync((service, context) => service.HoldCallAsync(request, context), cancellationToken);
 
         [HttpPost("call/resume")]
-        [ProducesResponseType(typeof(ObjectResponse<CallCentreBoolResponse>), 200)]
+        [ProducesResponseType(typeof(ObjectResponse<CallCentreBoolResponse>), StatusCodes.Status200OK)]
         public Task<IActionResult> ReconnectCall([FromBody] CallRecordIdRequest request, CancellationToken cancellationToken = default)
             => ForwardAsync((service, context) => service.ResumeCallAsync(request, context), cancellationToken);
 
         [HttpPost("call/forward")]
-        [ProducesResponseType(typeof(ObjectResponse<CallCentrePayloadResponse>), 200)]
+        [ProducesResponseType(typeof(ObjectResponse<CallCentrePayloadResponse>), StatusCodes.Status200OK)]
         public Task<IActionResult> ForwardCall([FromBody] CallForwardRequest request, CancellationToken cancellationToken = default)
             => ForwardAsync((service, context) => service.ForwardCallAsync(request, context), cancellationToken);
 
         [HttpGet("call/forward/options")]
-        [ProducesResponseType(typeof(ObjectResponse<CallCentrePayloadResponse>), 200)]
+        [ProducesResponseType(typeof(ObjectResponse<CallCentrePayloadResponse>), StatusCodes.Status200OK)]
         public Task<IActionResult> GetCallForwardOptions([FromQuery] string searchTerm = "", CancellationToken cancellationToken = default)
         {
             // The query string becomes a request object. With no searchTerm given, the search term
@@ -104,22 +105,22 @@ namespace CYVITIX.Twilio.Contract.Controllers
         }
 
         [HttpPost("call/forward/complete")]
-        [ProducesResponseType(typeof(ObjectResponse<CallCentrePayloadResponse>), 200)]
+        [ProducesResponseType(typeof(ObjectResponse<CallCentrePayloadResponse>), StatusCodes.Status200OK)]
         public Task<IActionResult> CompleteForward([FromBody] CallRecordIdRequest request, CancellationToken cancellationToken = default)
             => ForwardAsync((service, context) => service.CompleteForwardAsync(request, context), cancellationToken);
 
         [HttpPost("call/forward/merge")]
-        [ProducesResponseType(typeof(ObjectResponse<CallCentrePayloadResponse>), 200)]
+        [ProducesResponseType(typeof(ObjectResponse<CallCentrePayloadResponse>), StatusCodes.Status200OK)]
         public Task<IActionResult> MergeForward([FromBody] CallRecordIdRequest request, CancellationToken cancellationToken = default)
             => ForwardAsync((service, context) => service.MergeForwardAsync(request, context), cancellationToken);
 
         [HttpPost("call/forward/cancel")]
-        [ProducesResponseType(typeof(ObjectResponse<CallCentrePayloadResponse>), 200)]
+        [ProducesResponseType(typeof(ObjectResponse<CallCentrePayloadResponse>), StatusCodes.Status200OK)]
         public Task<IActionResult> CancelForward([FromBody] CallRecordIdRequest request, CancellationToken cancellationToken = default)
             => ForwardAsync((service, context) => service.CancelForwardAsync(request, context), cancellationToken);
 
         [HttpPut("call/{callRecordId}/finalize")]
-        [ProducesResponseType(typeof(ObjectResponse<object>), 200)]
+        [ProducesResponseType(typeof(ObjectResponse<object>), StatusCodes.Status200OK)]
         public Task<IActionResult> FinalizeCallRecord(
             string callRecordId,
             [FromBody] CallFinalizeBodyRequest body,
@@ -139,7 +140,7 @@ namespace CYVITIX.Twilio.Contract.Controllers
         }
 
         [HttpGet("queue/team/{teamId}")]
-        [ProducesResponseType(typeof(ObjectResponse<CallCentrePayloadResponse>), 200)]
+        [ProducesResponseType(typeof(ObjectResponse<CallCentrePayloadResponse>), StatusCodes.Status200OK)]
         public Task<IActionResult> GetCallsInQueue(string teamId, CancellationToken cancellationToken = default)
         {
             // Takes the team id from the route only. It is passed on without validation.
